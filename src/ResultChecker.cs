@@ -194,7 +194,7 @@ public class ResultChecker
 				if ((int)centerNumbers [0] == (int)centerNumbers [1]) {
 					restSymbols.Remove (centerNumbers [0]);
 					centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
-				} else if ((int)centerNumbers [0] == 2 && (int)centerNumbers [1] == 3) {
+				} else if ((int)centerNumbers [0] == 5 && (int)centerNumbers [1] == 4) {
 					restSymbols.Remove (6);
 					centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 				} else {

@@ -268,7 +268,7 @@ namespace dialogrequest {
 								nextSetGameObj.SetActive(true);
 								Animator nextSet = nextSetGameObj.GetComponent<Animator>();
 
-								currentIconSet --;
+								CurrentIconSet --;
 
 								nextSet.SetTrigger("inLeft");
 
@@ -293,7 +293,7 @@ namespace dialogrequest {
 								Animator nextSet = nextSetGameObj.GetComponent<Animator>();
 
 								nextSet.SetTrigger("inRight");
-								currentIconSet ++;
+								CurrentIconSet ++;
 
 								iconScroller.LastSelectedObjectIndex = currentIconSet;
 							}
