@@ -65,7 +65,7 @@ public static class Scene
 		MessageDialog message = messageObject.AddComponent<MessageDialog>();
 		Set(message, "title", Text("Title", messageObject, 0, -9));
 		Set(message, "message", Text("Message", messageObject, 0, -11));
-		Set(message, "icon", Make("Icon", messageObject, -5, -10).AddComponent<SpriteRenderer>());
+		Set(message, "icon", Make("TypeIcon", messageObject, -5, -10).AddComponent<SpriteRenderer>());
 		Set(message, "typeIcons", new[] { Blank("good"), Blank("failure") });
 		Set(ui, "messageDialog", message);
 		messageObject.SetActive(false);
@@ -133,13 +133,13 @@ public static class Scene
 				break;
 			case "swipe":
 				float direction = words[1] == "left" ? -1f : 1f;
-				Engine.Press(-10f * direction, 3.5f);
+				Engine.Press(-10f * direction, 8.5f);
 				for (int step = -4; step <= 4; step++)
 				{
-					Input.mousePosition = new Vector3(2.5f * step * direction, 3.5f, 0f);
+					Input.mousePosition = new Vector3(2.5f * step * direction, 8.5f, 0f);
 					Engine.Frame();
 				}
-				Engine.Release(10f * direction, 3.5f);
+				Engine.Release(10f * direction, 8.5f);
 				break;
 			case "back":
 				Engine.Back();
