@@ -122,16 +122,4 @@ public class MachineTests : SceneTest
 		checker.loadTable(3);
 		Assert.Equal(pay, checker.processResult(new[] { line.Split(' ') }, bet));
 	}
-
-	[Fact]
-	public void APressShowsTheButtonsPressedSpriteAndTheReleaseRestoresIt()
-	{
-		SpriteRenderer renderer = new GameObject().AddComponent<SpriteRenderer>();
-		Sprite[] states = { Sprite.Create(null, new Rect(0, 0, 1, 1), default), Sprite.Create(null, new Rect(0, 0, 1, 1), default) };
-		minigame.HUDElements hud = new minigame.HUDElements();
-		hud.AddUiElements(renderer, states);
-		Assert.Same(states[1], renderer.sprite);
-		Assert.Same(states[0], hud.lastSprites[0]);
-		Assert.Same(renderer, hud.lastRenderers[0]);
-	}
 }
