@@ -40,9 +40,6 @@ public class SlotsPreferences {
 		get {
 			return long.Parse (PlayerPrefs.GetString ("rechargePeriod", RECHARGE_PERIOD.ToString ()));
 		}
-		set {
-			PlayerPrefs.SetString ("rechargePeriod", value.ToString ());
-		}
 	}
 
 	public bool HasLogInGplus {

@@ -10,6 +10,13 @@ public class MachineTests : SceneTest
 		Scene.Run("back");
 	}
 
+	static ResultChecker Checker()
+	{
+		ResultChecker checker = new ResultChecker();
+		checker.loadTable(3);
+		return checker;
+	}
+
 	static Wheel[] Reels => Enumerable.Range(1, 3).Select(n => Scene.Find("Reel", n).GetComponent<Wheel>()).ToArray();
 
 	[Fact]
@@ -53,8 +60,7 @@ public class MachineTests : SceneTest
 		Assert.Equal(18, Credits);
 		Engine.Run(4);
 
-		ResultChecker checker = new ResultChecker();
-		checker.loadTable(3);
+		ResultChecker checker = Checker();
 		var (line, win) = LastResult();
 		Assert.Equal(checker.processResult(new[] { line.Split(' ') }, 1), win);
 		Assert.NotEqual(checker.processResult(new[] { line.Split(' ') }, 0), win);
@@ -80,8 +86,7 @@ public class MachineTests : SceneTest
 	public void TheLinesOfEachWinTierPayThatTier()
 	{
 		float[] tiers = { 2, 5, 10, 20, 30, 40, 80, 100, 120, 300, 1500 };
-		ResultChecker checker = new ResultChecker();
-		checker.loadTable(3);
+		ResultChecker checker = Checker();
 		for (int tier = 0, spins = 5; tier < tiers.Length; spins += 10, tier++)
 			for (int draw = 0; draw < 1000; draw++)
 			{
@@ -118,8 +123,6 @@ public class MachineTests : SceneTest
 	[InlineData("fruits_0 empty fruits_4", 0, 0)]
 	public void ProcessResultPaysEachRule(string line, int bet, float pay)
 	{
-		ResultChecker checker = new ResultChecker();
-		checker.loadTable(3);
-		Assert.Equal(pay, checker.processResult(new[] { line.Split(' ') }, bet));
+		Assert.Equal(pay, Checker().processResult(new[] { line.Split(' ') }, bet));
 	}
 }

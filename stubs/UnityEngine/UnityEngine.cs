@@ -400,13 +400,14 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			List<MonoBehaviour> behaviours = GameObject.world.Where(go => go.activeInHierarchy)
 				.SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
-			foreach (string method in new[] { "Start", "Update", "LateUpdate" })
+			foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.started))
+			{
+				behaviour.started = true;
+				behaviour.Call("Start");
+			}
+			foreach (string method in new[] { "Update", "LateUpdate" })
 				foreach (MonoBehaviour behaviour in behaviours)
-					if (behaviour.gameObject.activeInHierarchy && (method != "Start" || !behaviour.started))
-					{
-						behaviour.started = true;
-						behaviour.Call(method);
-					}
+					if (behaviour.gameObject.activeInHierarchy) behaviour.Call(method);
 			behaviours.ForEach(behaviour => behaviour.RunCoroutines());
 		}
 
