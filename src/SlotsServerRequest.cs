@@ -20,38 +20,31 @@ public class SlotsServerRequest : MonoBehaviour {
 			form.AddField (parameter.Key, parameter.Value);
 		}
 
-		StartCoroutine (allAppsCoroutine (new WWW (serverUrl, form)));
+		StartCoroutine (requestCoroutine (new WWW (serverUrl, form), (WWW www) => {
+			if (OnComplexServerResponse != null) {
+				OnComplexServerResponse (new JSONObject (www.text).list);
+			}
+		}));
 	}
 
 	public void fetchTexture(string url, int index){
-		StartCoroutine (textureCoroutine (new WWW (url), index));
+		StartCoroutine (requestCoroutine (new WWW (url), (WWW www) => {
+			if (OnServerTextureResponse != null) {
+				Texture2D texture = new Texture2D (2, 2);
+				texture.LoadImage (www.bytes);
+				OnServerTextureResponse (texture, index);
+			}
+		}));
 	}
 
-	IEnumerator allAppsCoroutine(WWW www){
+	// waits for the request, then hands its response on, or its error to OnServerError
+	IEnumerator requestCoroutine(WWW www, Action<WWW> onResponse){
 		yield return www;
 
-		if (www.error != null) {
-			serverError (www.error);
-		} else if (OnComplexServerResponse != null) {
-			OnComplexServerResponse (new JSONObject (www.text).list);
-		}
-	}
-
-	IEnumerator textureCoroutine(WWW www, int index){
-		yield return www;
-
-		if (www.error != null) {
-			serverError (www.error);
-		} else if (OnServerTextureResponse != null) {
-			Texture2D texture = new Texture2D (2, 2);
-			texture.LoadImage (www.bytes);
-			OnServerTextureResponse (texture, index);
-		}
-	}
-
-	private void serverError(string message){
-		if (OnServerError != null) {
-			OnServerError (message);
+		if (www.error == null) {
+			onResponse (www);
+		} else if (OnServerError != null) {
+			OnServerError (www.error);
 		}
 	}
 }
