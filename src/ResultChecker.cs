@@ -188,20 +188,20 @@ public class ResultChecker
 				restSymbols.Add (5);
 				restSymbols.Add (6);
 
-				centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
-				centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 
 				if ((int)centerNumbers [0] == (int)centerNumbers [1]) {
 					restSymbols.Remove (centerNumbers [0]);
-					centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+					centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 				} else if ((int)centerNumbers [0] == 5 && (int)centerNumbers [1] == 4) {
 					restSymbols.Remove (6);
-					centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+					centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 				} else {
-					centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+					centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 				}
 
-				centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 			}
 		} else if (winAmount == 20) {
 			int multiResult2 = UnityEngine.Random.Range (0, 3);
@@ -223,15 +223,15 @@ public class ResultChecker
 				thirdSymbol.Add (6);
 				thirdSymbol.Add (0);
 
-				centerNumbers.Add ((int)firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
-				centerNumbers.Add ((int)secondSymbol[UnityEngine.Random.Range (0, secondSymbol.Count)]);
+				centerNumbers.Add (firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
+				centerNumbers.Add (secondSymbol[UnityEngine.Random.Range (0, secondSymbol.Count)]);
 
 				if ((int)centerNumbers [0] == 5 && (int)centerNumbers[1] == 4) {
 					centerNumbers.Add (0);
 				} else if ((int)centerNumbers [0] == 2 && (int)centerNumbers [1] == 3) {
 					centerNumbers.Add (6);
 				} else {
-					centerNumbers.Add ((int)thirdSymbol[UnityEngine.Random.Range (0, thirdSymbol.Count)]);
+					centerNumbers.Add (thirdSymbol[UnityEngine.Random.Range (0, thirdSymbol.Count)]);
 				}
 			}
 		} else if (winAmount == 5) {
@@ -243,17 +243,17 @@ public class ResultChecker
 				firstSymbol.Add (2);
 				firstSymbol.Add (3);
 
-				centerNumbers.Add ((int)firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
-				centerNumbers.Add ((int)firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
+				centerNumbers.Add (firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
+				centerNumbers.Add (firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
 
 				if ((int)centerNumbers [0] == (int)centerNumbers [1]) {
 					firstSymbol.Remove (centerNumbers[0]);
-					centerNumbers.Add ((int)firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
+					centerNumbers.Add (firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
 				} else if ((int)centerNumbers [0] == 2 && (int)centerNumbers [1] == 3) {
 					firstSymbol.Remove (0);
-					centerNumbers.Add ((int)firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
+					centerNumbers.Add (firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
 				} else {
-					centerNumbers.Add ((int)firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
+					centerNumbers.Add (firstSymbol[UnityEngine.Random.Range (0, firstSymbol.Count)]);
 				}
 			} else {
 				ArrayList restSymbols = new ArrayList ();
@@ -283,9 +283,9 @@ public class ResultChecker
 				restSymbols.Add (5);
 				restSymbols.Add (6);
 
-				centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
-				centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
-				centerNumbers.Add ((int)restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
+				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 
 				centerNumbers [UnityEngine.Random.Range (0,3)] = 1;
 
@@ -294,14 +294,14 @@ public class ResultChecker
 				firstSymbol.Add (5);
 				firstSymbol.Add (2);
 
-				centerNumbers.Add ((int)firstSymbol [UnityEngine.Random.Range (0,firstSymbol.Count)]);
-				centerNumbers.Add ((int)firstSymbol [UnityEngine.Random.Range (0,firstSymbol.Count)]);
+				centerNumbers.Add (firstSymbol [UnityEngine.Random.Range (0,firstSymbol.Count)]);
+				centerNumbers.Add (firstSymbol [UnityEngine.Random.Range (0,firstSymbol.Count)]);
 
 				if ((int)centerNumbers [1] == (int)centerNumbers [0]) {
 					firstSymbol.Remove (centerNumbers [1]);
 					centerNumbers.Add (firstSymbol [0]);
 				} else {
-					centerNumbers.Add ((int)firstSymbol [UnityEngine.Random.Range (0,firstSymbol.Count)]);
+					centerNumbers.Add (firstSymbol [UnityEngine.Random.Range (0,firstSymbol.Count)]);
 				}
 
 			} else if (multiResult2 == 2) {
@@ -309,28 +309,28 @@ public class ResultChecker
 				secondSymbol.Add (3);
 				secondSymbol.Add (4);
 
-				centerNumbers.Add ((int)secondSymbol [UnityEngine.Random.Range (0,secondSymbol.Count)]);
-				centerNumbers.Add ((int)secondSymbol [UnityEngine.Random.Range (0,secondSymbol.Count)]);
+				centerNumbers.Add (secondSymbol [UnityEngine.Random.Range (0,secondSymbol.Count)]);
+				centerNumbers.Add (secondSymbol [UnityEngine.Random.Range (0,secondSymbol.Count)]);
 
 				if ((int)centerNumbers [1] == (int)centerNumbers [0]) {
 					secondSymbol.Remove (centerNumbers [1]);
 					centerNumbers.Add (secondSymbol [0]);
 				} else {
-					centerNumbers.Add ((int)secondSymbol [UnityEngine.Random.Range (0,secondSymbol.Count)]);
+					centerNumbers.Add (secondSymbol [UnityEngine.Random.Range (0,secondSymbol.Count)]);
 				}
 			} else {
 				ArrayList thirdSymbol = new ArrayList ();
 				thirdSymbol.Add (6);
 				thirdSymbol.Add (0);
 
-				centerNumbers.Add ((int)thirdSymbol [1]);
-				centerNumbers.Add ((int)thirdSymbol [1]);
+				centerNumbers.Add (thirdSymbol [1]);
+				centerNumbers.Add (thirdSymbol [1]);
 
 				if ((int)centerNumbers [1] == (int)centerNumbers [0]) {
 					thirdSymbol.Remove (centerNumbers [1]);
 					centerNumbers.Add (thirdSymbol [0]);
 				} else {
-					centerNumbers.Add ((int)thirdSymbol [UnityEngine.Random.Range (0,thirdSymbol.Count)]);
+					centerNumbers.Add (thirdSymbol [UnityEngine.Random.Range (0,thirdSymbol.Count)]);
 				}
 			}
 

@@ -338,7 +338,7 @@ public class Wheel : MonoBehaviour{
                                   
         symbolObjects[i].transform.Translate(transform.position.x,yOffset,0);
 
-        var symbol = (Symbol)symbolObjects[i].AddComponent<Symbol>();
+        var symbol = symbolObjects[i].AddComponent<Symbol>();
 
         symbol.Sprite = tempSprite;
         symbol.setMaxSizes(symbolMaxWidth, symbolMaxHeight);

@@ -384,9 +384,9 @@ namespace dialogrequest {
 			IconExtras iconExtras = iconObj.AddComponent<IconExtras>();
 			iconExtras.Package = appsList[index].Key;
 
-			SpriteRenderer sRenderer = (SpriteRenderer) iconObj.GetComponent<Renderer>();
+			SpriteRenderer sRenderer = iconObj.GetComponent<SpriteRenderer>();
 
-			sRenderer.sprite = Sprite.Create(texture, new Rect(0f,0f,(float)texture.width, (float)(texture.height)), new Vector2(0.5f, 0.5f), 100f);
+			sRenderer.sprite = Sprite.Create(texture, new Rect(0f,0f,texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
 
 			iconObj.SetActive (true);
 
@@ -402,7 +402,7 @@ namespace dialogrequest {
 
 			this.request.OnComplexServerResponse -= this.onAppsResponse;
 
-			List<JSONObject> objects = (List<JSONObject>) (object) result;
+			List<JSONObject> objects = (List<JSONObject>) result;
 
 			if (objects.Count % 6 == 0) {
 				iconScroller.levelObjects = new GameObject[objects.Count / 6];
