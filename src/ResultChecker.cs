@@ -82,8 +82,7 @@ public class ResultChecker
 				});
 
 				if (item != null) {
-					ResultItem resultItem = null;
-					resultItem = new ResultItem (item);
+					ResultItem resultItem = new ResultItem (item);
 					resultItem.position = position++;
 					resultList [resultItem.position] = resultItem;
 				}

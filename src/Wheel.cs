@@ -347,12 +347,8 @@ public class Wheel : MonoBehaviour{
     }
 
     public void findResult() {
-        var code = 0;
-        int indexOffset = 0;
-
-
-        code = Random.Range(0, reelChance.Length);
-        indexOffset = reelChance [code];
+        var code = Random.Range(0, reelChance.Length);
+        int indexOffset = reelChance [code];
 
         if(resultIndex == EMPTY_INDEX){
             currentSymbolIndex = indexOffset;
