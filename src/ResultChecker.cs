@@ -93,7 +93,7 @@ public class ResultChecker
 
 		case TUNICA_GAME:
 			{
-				if (isCoinRow(resultList)) {
+				if (isStarRow(resultList)) {
 					return resultList[0].resultData.amount[(int)betAmount];
 				}
 
@@ -334,11 +334,11 @@ public class ResultChecker
 			}
 
 		} else {
-			foreach (SymbolResultData itemList in symbolResultTable) {
-				if (itemList.amount != null && itemList.amount [0] >= winAmount) {
-					centerNumbers.Add (itemList.index);
-					centerNumbers.Add (itemList.index);
-					centerNumbers.Add (itemList.index);
+			foreach (SymbolResultData resultData in symbolResultTable) {
+				if (resultData.amount != null && resultData.amount [0] >= winAmount) {
+					centerNumbers.Add (resultData.index);
+					centerNumbers.Add (resultData.index);
+					centerNumbers.Add (resultData.index);
 
 					break;
 				}
@@ -466,7 +466,7 @@ public class ResultChecker
 		is3inARow (resultList);
 	}
 
-	public bool isCoinRow (ResultItem[] resultList)
+	public bool isStarRow (ResultItem[] resultList)
 	{
 		return resultList [0].hasName ("fruits_1") &&
 		is3inARow (resultList);

@@ -297,24 +297,24 @@ public class Wheel : MonoBehaviour{
 
     private void addSymbol(int i, float yOffset, int index = RANDOM_INDEX){ 
 
-        int indexOffset = 0;
+        int spriteIndex = 0;
         int code = 0;
         Sprite tempSprite = null;
 
         if (index == RANDOM_INDEX) {
             code = Random.Range(0, GeneralData.getInstance().gameSymbols.Length);
-            indexOffset = reelSymbols [code];
+            spriteIndex = reelSymbols [code];
 
             if (prevTexture >= 0) {
-                for (int tries = 0; prevTexture == indexOffset && tries < reelSymbols.Length; tries++) {
+                for (int tries = 0; prevTexture == spriteIndex && tries < reelSymbols.Length; tries++) {
                     code = (code + 1) % reelSymbols.Length;
-	                indexOffset = reelSymbols[code];
+	                spriteIndex = reelSymbols[code];
                 }
             }
 
-            prevTexture = indexOffset;
+            prevTexture = spriteIndex;
 
-            tempSprite = textureFactory.reelSprites[indexOffset];
+            tempSprite = textureFactory.reelSprites[spriteIndex];
 
 
         } else if (index == EMPTY_INDEX) {
@@ -323,11 +323,11 @@ public class Wheel : MonoBehaviour{
         } else {
             code = index;
 
-            indexOffset = reelSymbols [code];
+            spriteIndex = reelSymbols [code];
 
-            prevTexture = indexOffset;
+            prevTexture = spriteIndex;
 
-            tempSprite = textureFactory.reelSprites[indexOffset];
+            tempSprite = textureFactory.reelSprites[spriteIndex];
         }
 
         symbolObjects[i] = new GameObject();
@@ -348,10 +348,10 @@ public class Wheel : MonoBehaviour{
 
     public void findResult() {
         var code = Random.Range(0, reelChance.Length);
-        int indexOffset = reelChance [code];
+        int symbolIndex = reelChance [code];
 
         if(resultIndex == EMPTY_INDEX){
-            currentSymbolIndex = indexOffset;
+            currentSymbolIndex = symbolIndex;
         } else {
             currentSymbolIndex = resultIndex;
         }
