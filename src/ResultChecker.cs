@@ -268,7 +268,7 @@ public class ResultChecker
 				centerNumbers.Add (1);
 
 				int randomNonblue = (int)restSymbols [UnityEngine.Random.Range (0, restSymbols.Count)];
-				centerNumbers [UnityEngine.Random.Range (0, 3)] = randomNonblue;
+				centerNumbers [UnityEngine.Random.Range (0, NO_SYMBOLS)] = randomNonblue;
 			}
 		} else if (winAmount == 2) {
 			int multiResult2 = UnityEngine.Random.Range (0, 4);
@@ -286,7 +286,7 @@ public class ResultChecker
 				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 				centerNumbers.Add (restSymbols [UnityEngine.Random.Range (0,restSymbols.Count)]);
 
-				centerNumbers [UnityEngine.Random.Range (0,3)] = 1;
+				centerNumbers [UnityEngine.Random.Range (0, NO_SYMBOLS)] = 1;
 
 			} else if (multiResult2 == 1) {
 				ArrayList firstSymbol = new ArrayList ();

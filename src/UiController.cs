@@ -128,7 +128,7 @@ public class UiController : MonoBehaviour, Wheel.OnRotationFinishedListener {
 
 	// the bonus, once RechargePeriod has passed since it was last collected
 	public float GiveCreditBonus(){
-		long now = System.DateTime.UtcNow.Ticks / 10000;
+		long now = System.DateTime.UtcNow.Ticks / System.TimeSpan.TicksPerMillisecond;
 
 		if (now - SlotsPreferences.Instance.LastTime < SlotsPreferences.Instance.RechargePeriod) {
 			return 0;

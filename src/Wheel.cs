@@ -302,7 +302,7 @@ public class Wheel : MonoBehaviour{
         Sprite tempSprite = null;
 
         if (index == RANDOM_INDEX) {
-            code = Random.Range(0, GeneralData.getInstance().gameSymbols.Length);
+            code = Random.Range(0, reelSymbols.Length);
             spriteIndex = reelSymbols [code];
 
             if (prevTexture >= 0) {

@@ -330,7 +330,7 @@ namespace dialogrequest {
 
 		IEnumerator freeCoinsTimerCoroutine(){
 			while (true) {
-				long rechargeTime = SlotsPreferences.Instance.RechargePeriod - ((System.DateTime.UtcNow.Ticks / 10000) - SlotsPreferences.Instance.LastTime);
+				long rechargeTime = SlotsPreferences.Instance.RechargePeriod - ((System.DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond) - SlotsPreferences.Instance.LastTime);
 
 				if (rechargeTime < 0)
 					rechargeTime = 0;
